@@ -35,13 +35,14 @@ namespace NewsChannels.Host
         }
 
         /// <summary>
-        /// Taps the thing with this number or this exact text; false when there is none.
+        /// Taps the thing with this number or this exact text, the page's before the menu's;
+        /// false when there is none.
         /// </summary>
         public bool Tap(string input)
         {
             var tap = int.TryParse(input, out var number) && number >= 1 && number <= taps.Count
                 ? taps[number - 1]
-                : taps.FirstOrDefault(t => t.Name == input);
+                : taps.LastOrDefault(t => t.Name == input);
             tap.Tap?.Invoke();
             return tap.Tap != null;
         }
@@ -69,7 +70,6 @@ namespace NewsChannels.Host
                 return;
             }
 
-            page.IsPlatformEnabled = true;
             text.AppendLine("== " + (title ?? page.Title ?? page.GetType().Name));
             if (page is ContentPage contentPage && contentPage.Content != null)
             {
@@ -88,6 +88,7 @@ namespace NewsChannels.Host
             if (tap != null)
             {
                 Line(element, tap);
+                NestedTaps(element);
             }
             else if (element is ListView listView)
             {
@@ -103,6 +104,23 @@ namespace NewsChannels.Host
             else if (Describe(element).Length > 0)
             {
                 text.AppendLine("  " + Describe(element));
+            }
+        }
+
+        /// <summary>
+        /// A switch or button inside a tappable view takes its own taps, as on a phone.
+        /// </summary>
+        private void NestedTaps(Element element)
+        {
+            foreach (var child in ((IElementController)element).LogicalChildren)
+            {
+                var tap = TapOf(child);
+                if (tap != null)
+                {
+                    Line(child, tap, "  " + Describe(child));
+                }
+
+                NestedTaps(child);
             }
         }
 
@@ -167,7 +185,7 @@ namespace NewsChannels.Host
         private void Line(Element element, Action tap, string shown = null)
         {
             shown ??= Describe(element);
-            taps.Add((FirstText(element) ?? shown, tap));
+            taps.Add((FirstText(element) ?? shown.Trim(), tap));
             text.AppendLine($"[{taps.Count}] {shown}");
         }
 
