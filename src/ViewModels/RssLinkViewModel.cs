@@ -114,11 +114,13 @@ namespace NewsChannels.ViewModels
         }
 
         /// <summary>
-        /// Replaces the visible items whatever the value of Expanded, and leaves RssUrlModels
-        /// unchanged. Count then reflects the new items.
+        /// Replaces the visible items whatever the value of Expanded, and RssUrlModels with them,
+        /// so that expanding the group again shows the same feeds. Count then reflects the new
+        /// items.
         /// </summary>
         public void UpdateItems(ObservableCollection<RssUrlModel> rssUrlModels)
         {
+            this.RssUrlModels = rssUrlModels;
             this.ClearItems();
             foreach (var item in rssUrlModels)
             {

@@ -70,8 +70,9 @@ namespace NewsChannels.ViewModels
         {
             base.OnNavigatedTo(parameters);
 
-            // Held as text. Defaults to "60" when nothing is stored.
-            this.ArticleLimit = Preferences.Get("articleLimit", "60");
+            // Read as the int that ManagerArticleLimit stores, and held as text. Defaults to 60
+            // when nothing is stored.
+            this.ArticleLimit = Preferences.Get("articleLimite", 60).ToString();
 
             this.IsOnLaunchRefresh = Preferences.Get("isOnLaunchRefresh", true);
 

@@ -119,6 +119,24 @@ namespace NewsChannels.Tests
         }
 
         [Fact]
+        public void Recommendations_AFeedAddedToAShownGroupStaysWhenTheGroupIsCollapsedAndExpanded()
+        {
+            var app = StartWithLocalFeeds();
+            app.Tap("Manage feeds");
+            app.Tap("Add feed");
+            app.Dialog<ActionSheetArguments>().SetResult("Our recommendations");
+            app.Tap("Beta");
+            app.Shows("Beta  2");
+            app.Back();
+            app.Shows("== Manage Feeds");
+
+            app.Tap("Local");
+            app.Shows("Local  (expandIcon.png)");
+            app.Tap("Local");
+            app.Shows("Local  (collapseIcon.png)", "Beta  2");
+        }
+
+        [Fact]
         public void CustomLink_IsCheckedThenAddedToMyFeeds()
         {
             var app = StartWithLocalFeeds();
@@ -172,6 +190,20 @@ namespace NewsChannels.Tests
             app.Dialog<AlertArguments>().SetResult(true);
             app.Shows("Movies", "Feedburner", "Sports");
             app.ShowsNo("Alpha");
+        }
+
+        [Fact]
+        public void Settings_ShowTheStoredLimitWhenOpenedAgain()
+        {
+            var app = StartWithLocalFeeds();
+            app.Tap("Manage settings");
+            app.Tap("Article limit by topic");
+            app.Dialog<ActionSheetArguments>().SetResult("100");
+            app.Tap("Alpha");
+            app.Shows("== Alpha");
+
+            app.Tap("Manage settings");
+            app.Shows("Article limit by topic  100");
         }
 
         [Fact]
