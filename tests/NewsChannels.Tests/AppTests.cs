@@ -36,6 +36,16 @@ namespace NewsChannels.Tests
             return app;
         }
 
+        /// <summary>
+        /// Manage feeds, its add action, and the way chosen.
+        /// </summary>
+        private static void AddFeedFrom(RunningApp app, string source)
+        {
+            app.Tap("Manage feeds");
+            app.Tap("Add feed");
+            app.Dialog<ActionSheetArguments>().SetResult(source);
+        }
+
         [Fact]
         public void Start_ShowsTheDefaultGroupsAndOpensTheFirstFeed()
         {
@@ -101,9 +111,7 @@ namespace NewsChannels.Tests
         public void Recommendations_AddAndRemoveFeedsInTheMenu()
         {
             var app = StartWithLocalFeeds();
-            app.Tap("Manage feeds");
-            app.Tap("Add feed");
-            app.Dialog<ActionSheetArguments>().SetResult("Our recommendations");
+            AddFeedFrom(app, "Our recommendations");
             app.Shows("== Our recommendations", "Beta  [ ]", "Gamma  [ ]");
 
             app.Tap("Gamma");
@@ -122,9 +130,7 @@ namespace NewsChannels.Tests
         public void Recommendations_AFeedAddedToAShownGroupStaysWhenTheGroupIsCollapsedAndExpanded()
         {
             var app = StartWithLocalFeeds();
-            app.Tap("Manage feeds");
-            app.Tap("Add feed");
-            app.Dialog<ActionSheetArguments>().SetResult("Our recommendations");
+            AddFeedFrom(app, "Our recommendations");
             app.Tap("Beta");
             app.Shows("Beta  2");
             app.Back();
@@ -140,11 +146,9 @@ namespace NewsChannels.Tests
         public void CustomLink_IsCheckedThenAddedToMyFeeds()
         {
             var app = StartWithLocalFeeds();
-            app.Tap("Manage feeds");
             void Answer(params string[] answers)
             {
-                app.Tap("Add feed");
-                app.Dialog<ActionSheetArguments>().SetResult("Custom RSS link");
+                AddFeedFrom(app, "Custom RSS link");
                 foreach (var answer in answers)
                 {
                     app.Dialog<PromptArguments>().SetResult(answer);
@@ -213,9 +217,7 @@ namespace NewsChannels.Tests
             app.Tap("Manage settings");
             app.Tap("Article limit by topic");
             app.Dialog<ActionSheetArguments>().SetResult("125");
-            app.Tap("Manage feeds");
-            app.Tap("Add feed");
-            app.Dialog<ActionSheetArguments>().SetResult("Custom RSS link");
+            AddFeedFrom(app, "Custom RSS link");
             app.Dialog<PromptArguments>().SetResult(gamma);
             app.Dialog<PromptArguments>().SetResult("Mine");
             app.Shows("Mine  1");
