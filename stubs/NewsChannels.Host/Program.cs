@@ -22,7 +22,7 @@ namespace NewsChannels.Host
                     return;
                 }
 
-                Console.Write(Render(true));
+                Console.Write(screen.Render(true));
                 Console.Write("> ");
                 var input = Console.ReadLine();
                 if (input == null)
@@ -65,31 +65,13 @@ namespace NewsChannels.Host
                 }
 
                 Thread.Sleep(100);
-                var now = Render(false);
+                var now = screen.Render(false);
                 var busy = Platform.RequestsInFlight || now.Contains("(loading)") || now.Contains("(refreshing)");
                 steady = now == last && !busy ? steady + 1 : 0;
                 last = now;
             }
 
             return true;
-        }
-
-        /// <summary>
-        /// Renders again when the app changed a list while it was read.
-        /// </summary>
-        private static string Render(bool appearing)
-        {
-            while (true)
-            {
-                try
-                {
-                    return screen.Render(appearing);
-                }
-                catch (Exception e) when (e is InvalidOperationException || e is ArgumentOutOfRangeException)
-                {
-                    Thread.Sleep(50);
-                }
-            }
         }
 
         private static bool Answer(object dialog)

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using Xamarin.Forms;
 
 namespace NewsChannels.Host
@@ -19,6 +20,22 @@ namespace NewsChannels.Host
         /// a renderer does.
         /// </summary>
         public string Render(bool appearing)
+        {
+            while (true)
+            {
+                try
+                {
+                    return Draw(appearing);
+                }
+                catch (Exception e) when (e is InvalidOperationException || e is ArgumentOutOfRangeException)
+                {
+                    // The app changed a list while it was read: read it again.
+                    Thread.Sleep(50);
+                }
+            }
+        }
+
+        private string Draw(bool appearing)
         {
             text.Clear();
             taps.Clear();

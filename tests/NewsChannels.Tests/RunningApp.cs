@@ -77,17 +77,7 @@ namespace NewsChannels.Tests
         public T Dialog<T>() where T : class =>
             Until(() => Platform.Dialogs.TryDequeue(out var dialog) ? (T)dialog : null);
 
-        private string Render()
-        {
-            try
-            {
-                return screen.Render(true);
-            }
-            catch (Exception e) when (e is InvalidOperationException || e is ArgumentOutOfRangeException)
-            {
-                return "";
-            }
-        }
+        private string Render() => screen.Render(true);
 
         private T Until<T>(Func<T> found) where T : class
         {
