@@ -46,6 +46,13 @@ namespace NewsChannels.Tests
             app.Dialog<ActionSheetArguments>().SetResult(source);
         }
 
+        private static void ChooseArticleLimit(RunningApp app, string limit)
+        {
+            app.Tap("Manage settings");
+            app.Tap("Article limit by topic");
+            app.Dialog<ActionSheetArguments>().SetResult(limit);
+        }
+
         [Fact]
         public void Start_ShowsTheDefaultGroupsAndOpensTheFirstFeed()
         {
@@ -200,9 +207,7 @@ namespace NewsChannels.Tests
         public void Settings_ShowTheStoredLimitWhenOpenedAgain()
         {
             var app = StartWithLocalFeeds();
-            app.Tap("Manage settings");
-            app.Tap("Article limit by topic");
-            app.Dialog<ActionSheetArguments>().SetResult("100");
+            ChooseArticleLimit(app, "100");
             app.Tap("Alpha");
             app.Shows("== Alpha");
 
@@ -214,9 +219,7 @@ namespace NewsChannels.Tests
         public void Restart_KeepsSettingsFeedsAndArticles()
         {
             var app = StartWithLocalFeeds();
-            app.Tap("Manage settings");
-            app.Tap("Article limit by topic");
-            app.Dialog<ActionSheetArguments>().SetResult("125");
+            ChooseArticleLimit(app, "125");
             AddFeedFrom(app, "Custom RSS link");
             app.Dialog<PromptArguments>().SetResult(gamma);
             app.Dialog<PromptArguments>().SetResult("Mine");

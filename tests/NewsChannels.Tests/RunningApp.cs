@@ -66,11 +66,18 @@ namespace NewsChannels.Tests
         /// <summary>
         /// Waits until the screen shows every text, and gives the screen.
         /// </summary>
-        public string Shows(params string[] texts) => Until(() => texts.All(Render().Contains) ? Render() : null);
+        public string Shows(params string[] texts) => Until(() => Render() is var shown && texts.All(shown.Contains) ? shown : null);
 
-        public string ShowsNo(string text) => Until(() => Render().Contains(text) ? null : Render());
+        public string ShowsNo(string text) => Until(() => Render() is var shown && shown.Contains(text) ? null : shown);
 
-        public void Tap(string name) => Until(() => Render() != null && screen.Tap(name) ? "" : null);
+        /// <summary>
+        /// Taps what the screen shows now, once it shows it.
+        /// </summary>
+        public void Tap(string name) => Until(() =>
+        {
+            Render();
+            return screen.Tap(name) ? "" : null;
+        });
 
         public void Back() => Screen.Back();
 
