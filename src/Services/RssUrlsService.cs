@@ -377,20 +377,22 @@ namespace NewsChannels.Services
 
         /// <summary>
         /// Returns the default groups followed by the custom groups. On first run, or after the
-        /// cache has expired, the defaults are rebuilt first.
+        /// cache has expired, the defaults are rebuilt first, and the custom groups are kept.
         /// </summary>
         public List<UrlFeedGroupModel> GetFeedGroups()
         {
             var existingUrls = barrel.Get<List<UrlFeedGroupModel>>("FeedGRoups") ?? new List<UrlFeedGroupModel>();
+            var customGroups = barrel.Get<List<UrlFeedGroupModel>>("CustomFeedGroup") ?? new List<UrlFeedGroupModel>();
             // An empty list covers both a missing entry and an expired one. Either case reseeds
             // the defaults.
             if (existingUrls.Count == 0)
             {
                 ResetUrlsGroups();
+                // The reseed empties the custom groups too, so they are written back.
+                barrel.Add("CustomFeedGroup", customGroups, TimeSpan.FromDays(30));
                 // This reread relies on the write done by ResetUrlsGroups just above.
                 existingUrls = barrel.Get<List<UrlFeedGroupModel>>("FeedGRoups");
             }
-            var customGroups = barrel.Get<List<UrlFeedGroupModel>>("CustomFeedGroup") ?? new List<UrlFeedGroupModel>();
             // The custom groups are appended only to the returned list. The cached defaults stay
             // apart, so a later UpdateGroup can tell the two sources apart.
             existingUrls.AddRange(customGroups);

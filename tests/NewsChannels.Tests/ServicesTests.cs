@@ -120,9 +120,9 @@ namespace NewsChannels.Tests
         [Fact]
         public async Task AddFeed_PutsServedFeedsTickedIntoTheMyFeedsGroupAfterTheDefaults()
         {
-            // The home page reads the groups first, which seeds the defaults.
-            manager.GetFeedGroups();
+            // Added before the defaults are seeded, as after they expire: the reseed keeps it.
             Assert.True(await manager.AddFeed(server.Put("one", TestData.Rss(Old)), "One"));
+            manager.GetFeedGroups();
             Assert.True(await manager.AddFeed(server.Put("two", TestData.Atom(("x", "X", "2026-12-01T10:00:00Z"))), "Two"));
 
             var groups = manager.GetFeedGroups();
