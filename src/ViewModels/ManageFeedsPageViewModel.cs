@@ -90,7 +90,8 @@ namespace NewsChannels.ViewModels
         {
 
             // The sheet returns the text of the tapped button, so the comparisons below must match
-            // these labels exactly.
+            // these labels exactly. A sheet dismissed without a choice gives null, which does
+            // nothing.
             var action = await AppMainPage.DisplayActionSheet("Add new feed from", "Cancel", null, "Our recommendations", "Custom RSS link");
 
             if (action == "Cancel")
@@ -101,7 +102,7 @@ namespace NewsChannels.ViewModels
             {
                 await NavigationService.NavigateAsync("RecommendationsPage");
             }
-            else
+            else if (action == "Custom RSS link")
             {
 
                 var rssLink = await AppMainPage.DisplayPromptAsync("Custom RSS link", "Please, put a valid rss link");
