@@ -138,8 +138,11 @@ namespace NewsChannels.ViewModels
         {
             this.IsBusy = true;
             // Refresh always passes true as the last SetFeeds argument, while the first load uses
-            // FromLocal.
-            this.NewsFeed = await this.rssFeedsManager.SetFeeds(this.SelectedItem.Url, this.SelectedItem.SectionName, this.HasNetworkAccess, true);
+            // FromLocal. A page opened without a feed has nothing to refresh.
+            if (this.SelectedItem != null)
+            {
+                this.NewsFeed = await this.rssFeedsManager.SetFeeds(this.SelectedItem.Url, this.SelectedItem.SectionName, this.HasNetworkAccess, true);
+            }
             this.IsBusy = false;
         }
 
