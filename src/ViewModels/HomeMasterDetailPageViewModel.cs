@@ -171,8 +171,9 @@ namespace NewsChannels.ViewModels
             // message.
             if (!this.IsIntialized)
             {
-                // ContinueWith runs once Populate has finished, whether or not it faulted.
-                this.Populate().ContinueWith((tesk) =>
+                // ContinueWith runs once Populate has finished, whether or not it faulted, and
+                // hands the selection and the navigation to the main thread.
+                this.Populate().ContinueWith((tesk) => Device.BeginInvokeOnMainThread(() =>
                 {
                     this.SelectedItem = this.RssLinkViewModels?.FirstOrDefault()?.RssUrlModels?.FirstOrDefault();
                     this.IsIntialized = true;
@@ -181,7 +182,7 @@ namespace NewsChannels.ViewModels
                     {
                         this.NavigateCommand.Execute(null);
                     }
-                });
+                }));
 
             }
 

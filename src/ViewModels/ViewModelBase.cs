@@ -54,7 +54,7 @@ namespace NewsChannels.ViewModels
 
         public virtual void OnNavigatedTo(INavigationParameters parameters) { }
 
-        public virtual void Destroy() { }
+        public virtual void Destroy() => Xamarin.Essentials.Connectivity.ConnectivityChanged -= OnConnectivityChanged;
 
         /// <summary>
         /// Only full Internet access counts; constrained or local-only access sets HasNetworkAccess
