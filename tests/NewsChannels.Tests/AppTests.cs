@@ -1,7 +1,10 @@
 using NewsChannels.Host;
+using Prism;
+using Prism.Navigation;
 using System;
 using System.Linq;
 using Xamarin.Essentials;
+using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xunit;
 
@@ -87,6 +90,12 @@ namespace NewsChannels.Tests
 
             var screen = app.Shows("Alpha three");
             Assert.True(screen.IndexOf("Alpha three") < screen.IndexOf("Alpha two") && screen.Contains("Alpha one"));
+
+            // Opened by name without a feed, the list refreshes to nothing.
+            new PageNavigationService((PrismApplication)Application.Current, Application.Current.MainPage).NavigateAsync("NavigationPage/NewListPage");
+            app.Shows("== NewListPage");
+            app.Tap("(pull to refresh)");
+            app.Shows("== NewListPage", "(pull to refresh)");
         }
 
         [Fact]
@@ -112,6 +121,12 @@ namespace NewsChannels.Tests
             var sheet = app.Dialog<ActionSheetArguments>();
             Assert.Equal(new[] { "Our recommendations", "Custom RSS link" }, sheet.Buttons);
             sheet.SetResult("Cancel");
+
+            // Dismissed without a choice: no prompt comes before the next sheet.
+            app.Tap("Add feed");
+            app.Dialog<ActionSheetArguments>().SetResult(null);
+            app.Tap("Add feed");
+            Assert.IsType<ActionSheetArguments>(app.Dialog<object>()).SetResult("Cancel");
         }
 
         [Fact]
