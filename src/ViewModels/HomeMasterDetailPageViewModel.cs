@@ -231,10 +231,8 @@ namespace NewsChannels.ViewModels
                         await Task.WhenAll(item.RssUrlModels.Where(x => !x.IsNotAdded)
                             .Select(async el =>
                             {
-                                var rs = el;
-
                                 var rssCollection = await rssFeedsManager.SetFeeds(el.Url, el.SectionName, this.HasNetworkAccess, this.FromLocal);
-                                rs.ItemsCount = rssCollection.Count();
+                                el.ItemsCount = rssCollection.Count();
                             }));
 
                         tempCollection.Add(new RssLinkViewModel

@@ -22,8 +22,7 @@ namespace NewsChannels.ViewModels
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
             rssUrlModel = parameters.GetValue<RssUrlModel>("selectedItem");
-            var forUrl = parameters.GetValue<string>("url");
-            Url = forUrl;
+            Url = parameters.GetValue<string>("url");
         }
     }
 }
