@@ -91,9 +91,10 @@ namespace MonkeyCache
         {
             foreach (var k in key)
             {
-                if (File.Exists(PathOf(k)))
+                var path = PathOf(k);
+                if (File.Exists(path))
                 {
-                    File.Delete(PathOf(k));
+                    File.Delete(path);
                 }
             }
         }
