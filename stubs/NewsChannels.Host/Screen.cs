@@ -118,9 +118,9 @@ namespace NewsChannels.Host
                     Show(child);
                 }
             }
-            else if (Describe(element).Length > 0)
+            else if (Describe(element) is var described && described.Length > 0)
             {
-                text.AppendLine("  " + Describe(element));
+                text.AppendLine("  " + described);
             }
         }
 
